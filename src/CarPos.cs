@@ -1,0 +1,7 @@
+/// <summary>
+/// One car in PositionManager's list.
+/// </summary>
+public class CarPos
+{
+	public InfoList infoList;
+}
