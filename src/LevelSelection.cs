@@ -112,8 +112,7 @@ public class LevelSelection : MonoBehaviour
 	public void SelectLevel(int i)
 	{
 		loadingPanel.SetActive(true);
-		// Stored as LevelNo, while GameManager reads CurrentLevel.
-		PlayerPrefs.SetInt("LevelNo", i);
+		PlayerPrefs.SetInt("CurrentLevel", i);
 		SceneManager.LoadSceneAsync("game");
 
 		SoundManager.instance.PlayOneShotClip(SoundManager.instance.buttonClickClip);
