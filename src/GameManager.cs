@@ -81,8 +81,7 @@ public class GameManager : MonoBehaviour
 		instance = this;
 		Application.targetFrameRate = 60;
 
-		// Gameplay runs at 1.5x speed; Pause sets 0 and Resume sets 1, so a resumed race runs
-		// slower than it started.
+		// Gameplay runs at 1.5x speed; Pause sets 0 and Resume sets it back to 1.5.
 		Time.timeScale = 1.5f;
 
 		currentVehicle = PlayerPrefs.GetInt("CurrentVehicle");
@@ -314,7 +313,7 @@ public class GameManager : MonoBehaviour
 
 	public void Resume()
 	{
-		Time.timeScale = 1;
+		Time.timeScale = 1.5f;
 		pausePanel.SetActive(false);
 		gameplayPanel.SetActive(true);
 		vehicleObj.SetActive(true);
