@@ -398,9 +398,9 @@ public class M_VehicleController : MonoBehaviour
 			}
 		}
 
-		tat = col.GetComponent<TurnAngleTrigger>();
-		if (tat != null)
+		if (col.GetComponent<TurnAngleTrigger>() != null)
 		{
+			tat = col.GetComponent<TurnAngleTrigger>();
 			isInTrigger = true;
 			// The assist scales with speed relative to top speed: at half of LimitForwardSpeed it
 			// gives half of steerAmount.
@@ -422,8 +422,7 @@ public class M_VehicleController : MonoBehaviour
 	float speedFactor;
 
 	/// <summary>
-	/// Uses tat from the most recent OnTriggerEnter, so a trigger without TurnAngleTrigger can
-	/// overwrite it with null.
+	/// Uses tat from the most recent OnTriggerEnter of a turn trigger.
 	/// </summary>
 	void OnTriggerStay(Collider col)
 	{
