@@ -55,8 +55,8 @@ public class LevelSelection : MonoBehaviour
 
 
 	/// <summary>
-	/// Scale rises 0 to 1.1 over 12 steps, drops to 0.8 over 4, and ends at 1.0 after 2, giving an
-	/// overshoot bounce.
+	/// Scale rises 0 to 1.1 over 12 steps, goes 1.2 down to 0.9 over 4, and 0.8 back up to 1.0 over
+	/// 3, giving an overshoot bounce.
 	/// </summary>
 	IEnumerator ButtonsAnim()
 	{
@@ -86,7 +86,7 @@ public class LevelSelection : MonoBehaviour
 			scale -= scaleInc;
 		}
 
-		for (int j = 0; j < 2; j++)
+		for (int j = 0; j < 3; j++)
 		{
 			yield return wait;
 
