@@ -33,6 +33,7 @@ public partial class IAPPanel : MonoBehaviour
 		coinsText.text = PlayerPrefs.GetInt("Coins").ToString();
 		// Pack 1 pays after a single ad, so its progress always shows 0 / 1.
 		reward1Text.text = "0 / 1";
+		v2Count = PlayerPrefs.GetInt("Video2Count");
 		reward2Text.text = v2Count + " / 3";
 	}
 
