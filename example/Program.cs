@@ -16,7 +16,7 @@ public static class Host
 	static readonly string[] modes = { "forest", "desert", "snow" };
 
 	// The pedal and steer buttons: what they send to the player's car when held (1) and let go (0).
-	static readonly Dictionary<string, Action<M_VehicleController, float>> pedals = new Dictionary<string, Action<M_VehicleController, float>>
+	static readonly Dictionary<string, Action<M_VehicleController, float>> pedals = new()
 	{
 		["Gas"] = (car, v) => car.CarAccelForward(v),
 		["Brake"] = (car, v) => car.CarAccelBack(v),
@@ -78,16 +78,13 @@ public static class Host
 			case "click":
 			case "hold":
 			case "letgo":
+				// Nothing happens to a hidden or not interactable button.
 				Button button = target?.GetComponent<Button>();
-				if (button == null || !button.interactable || (w[0] != "click" && !pedals.ContainsKey(w[1])))
+				if (button?.interactable == true && w[0] == "click")
 				{
-					return "no button " + w[1] + " to " + w[0] + "\n";
+					button.onClick?.Invoke();
 				}
-				if (w[0] == "click")
-				{
-					button.onClick.Invoke();
-				}
-				else
+				else if (button?.interactable == true)
 				{
 					pedals[w[1]](Object.FindObjectOfType<M_VehicleController>(), w[0] == "hold" ? 1 : 0);
 				}
@@ -96,10 +93,6 @@ public static class Host
 			case "stay":
 			case "leave":
 			case "hit":
-				if (car == null || target == null)
-				{
-					return "no " + (car == null ? w.ElementAtOrDefault(1) : w[2]) + "\n";
-				}
 				if (w[0] == "hit")
 				{
 					car.SendMessage("OnCollisionEnter", new Collision { gameObject = target, contacts = new[] { new ContactPoint { point = target.transform.position } } });
@@ -112,10 +105,6 @@ public static class Host
 				car.SendMessage(w[0] == "enter" ? "OnTriggerEnter" : w[0] == "stay" ? "OnTriggerStay" : "OnTriggerExit", target.GetComponent<Collider>());
 				break;
 			case "send":
-				if (w.Length < 3 || Find(w[1]) == null)
-				{
-					return "send OBJECT METHOD [NUMBER]\n";
-				}
 				Find(w[1]).SendMessage(w[2], w.Length > 3 ? int.Parse(w[3]) : null);
 				break;
 			default:
@@ -128,26 +117,16 @@ public static class Host
 	/// <summary>
 	/// The active object of that name in the scene.
 	/// </summary>
-	public static GameObject Find(string name)
-	{
-		return Engine.roots.Where(g => g.activeSelf).ToList().SelectMany(g => Engine.Tree(g, true)).FirstOrDefault(g => g.name == name);
-	}
+	public static GameObject Find(string name) => Engine.Components<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
 
 	static string Look()
 	{
 		StringBuilder s = new StringBuilder($"scene {SceneManager.GetActiveScene().name}, time x{Time.timeScale:0.##}\n");
 		s.AppendLine("panels: " + string.Join(", ", Find("Canvas").transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => c.name)));
-		foreach (Text t in Engine.Components<Text>())
+		foreach (Component c in Engine.Components<Component>())
 		{
-			s.AppendLine(t.name + ": " + t.text);
-		}
-		foreach (TextMeshPro t in Engine.Components<TextMeshPro>())
-		{
-			s.AppendLine("label over the car: " + t.text);
-		}
-		foreach (Image i in Engine.Components<Image>())
-		{
-			s.AppendLine("[" + i.name + (i.sprite != null ? " " + i.sprite.name : "") + (i.GetComponent<Button>()?.interactable == false ? ", locked" : "") + "]");
+			s.Append(c is Text t ? t.name + ": " + t.text + "\n" : c is TextMeshPro m ? "label over a car: " + m.text + "\n" : "");
+			s.Append(c is Image i ? "[" + (i.name + " " + i.sprite?.name).Trim() + (i.GetComponent<Button>()?.interactable == false ? ", locked" : "") + "]\n" : "");
 		}
 		GameManager gm = Object.FindObjectOfType<GameManager>();
 		M_VehicleController car = Object.FindObjectOfType<M_VehicleController>();
@@ -196,25 +175,16 @@ public static class Host
 		return t;
 	}
 
-	static Image Picture(string name, GameObject parent)
-	{
-		return Make(name, parent).AddComponent<Image>();
-	}
+	static Image Picture(string name, GameObject parent) => Make(name, parent).AddComponent<Image>();
 
 	static Button Click(string name, GameObject parent, params Action[] calls)
 	{
 		Button b = Picture(name, parent).gameObject.AddComponent<Button>();
-		foreach (Action call in calls)
-		{
-			b.onClick.AddListener(call);
-		}
+		b.onClick = (Action)Delegate.Combine(calls);
 		return b;
 	}
 
-	static Sprite Art(string name)
-	{
-		return new Sprite { name = name };
-	}
+	static Sprite Art(string name) => new Sprite { name = name };
 
 	static GameObject Solid(string name, GameObject parent, string tag, float x, float z, float sx = 1, float sz = 1, float y = 0)
 	{
@@ -325,7 +295,7 @@ public static class Host
 		}
 		Click("Next", gm.missionCompletePanel, gm.Next);
 
-		gm.vehicles = new[] { Car("Car1", "You"), Car("Car2", "You") };
+		gm.vehicles = new[] { Car("Car1"), Car("Car2") };
 		gm.levels = Enumerable.Range(0, 30).Select(Level).ToArray();
 		gm.aiPathsTransform = Make("AIPaths").transform;
 		for (int i = 0; i < 30; i++)
@@ -341,15 +311,13 @@ public static class Host
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject ai = Make("AI" + (i + 1), null, 4 * (i - 1), 0, -4);
-			ai.AddComponent<InfoList>().p_name = "AI " + (i + 1);
-			ai.GetComponent<InfoList>().textMesh = Make("Label", ai).AddComponent<TextMeshPro>();
-			ai.GetComponent<InfoList>().textMesh.text = "AI " + (i + 1);
+			Driver(ai, "AI " + (i + 1));
 			gm.aiVehicles[i] = ai.AddComponent<AIVehicle>();
 			gm.aiVehicles[i].enabled = false;
 		}
 	}
 
-	static GameObject Car(string name, string driver)
+	static GameObject Car(string name)
 	{
 		GameObject car = Prefab(name);
 		Make("Body", car);
@@ -372,11 +340,16 @@ public static class Host
 			switchGear = car.AddComponent<AudioSource>(),
 		};
 
-		InfoList info = car.AddComponent<InfoList>();
-		info.p_name = driver;
-		info.textMesh = Make("Label", car).AddComponent<TextMeshPro>();
-		info.textMesh.text = driver;
+		Driver(car, "You");
 		return car;
+	}
+
+	static void Driver(GameObject car, string name)
+	{
+		InfoList info = car.AddComponent<InfoList>();
+		info.p_name = name;
+		info.textMesh = Make("Label", car).AddComponent<TextMeshPro>();
+		info.textMesh.text = name;
 	}
 
 	/// <summary>

@@ -8,12 +8,9 @@ public class VehicleCamera : MonoBehaviour
 {
 	public Transform target;
 
-	public float distance = 6;
-	public float height = 3;
-
 	void LateUpdate()
 	{
-		transform.position = target.position - target.forward * distance + new Vector3(0, height, 0);
+		transform.position = target.position - target.forward * 6 + new Vector3(0, 3, 0);
 		transform.eulerAngles = target.eulerAngles;
 	}
 

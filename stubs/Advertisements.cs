@@ -13,9 +13,6 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public static void Show(string placementId, ShowOptions options)
-		{
-			options.resultCallback(ShowResult.Finished);
-		}
+		public static void Show(string placementId, ShowOptions options) => options.resultCallback(ShowResult.Finished);
 	}
 }

@@ -59,7 +59,7 @@ namespace UnityEngine.Purchasing
 
 	public class ConfigurationBuilder
 	{
-		internal readonly List<string> ids = new List<string>();
+		internal readonly List<string> ids = new();
 
 		public static ConfigurationBuilder Instance() => new ConfigurationBuilder();
 
@@ -72,7 +72,7 @@ namespace UnityEngine.Purchasing
 
 	public class UnityPurchasing : IStoreController
 	{
-		public static readonly Dictionary<string, string> catalogue = new Dictionary<string, string>();
+		public static readonly Dictionary<string, string> catalogue = new();
 		static bool confirmNext;
 		IStoreListener listener;
 

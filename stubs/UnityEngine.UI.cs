@@ -17,19 +17,7 @@ namespace UnityEngine.UI
 	public class Button : Component
 	{
 		public bool interactable = true;
-		public Events.UnityEvent onClick = new Events.UnityEvent();
-	}
-}
-
-namespace UnityEngine.Events
-{
-	public class UnityEvent
-	{
-		Action listeners;
-
-		public void AddListener(Action call) => listeners += call;
-
-		public void Invoke() => listeners?.Invoke();
+		public Action onClick;
 	}
 }
 

@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine), which can't run here: the members that the game's
-// scripts and the example host call, and the engine's own side (Engine: scenes, frame loop,
-// coroutines, Invoke). No renderer, no physics simulation and no sound device. A Transform turns
-// about y only, and its position is relative to its parent's; the parent's rotation and scale are
-// not applied.
+// Stand-in for the Unity engine (UnityEngine), which can't run here: what the scripts and the host
+// call, and the engine's own side (Engine). No renderer, physics simulation or sound. A Transform
+// turns about y only; its position is relative to its parent's, whose rotation and scale don't apply.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,15 +81,6 @@ namespace UnityEngine
 			{
 				return mapped;
 			}
-			if (value is Array array)
-			{
-				Array copy = (Array)array.Clone();
-				for (int i = 0; i < copy.Length; i++)
-				{
-					copy.SetValue(Remap(array.GetValue(i), map), i);
-				}
-				return copy;
-			}
 			Type t = value.GetType();
 			if (value is Object || !t.IsSerializable || t.Assembly == typeof(object).Assembly)
 			{
@@ -103,17 +92,14 @@ namespace UnityEngine
 			return plain;
 		}
 
-		public static T FindObjectOfType<T>()
-		{
-			return Engine.Components<T>().FirstOrDefault();
-		}
+		public static T FindObjectOfType<T>() => Engine.Components<T>().FirstOrDefault();
 	}
 
 	public class GameObject : Object
 	{
 		public string tag = "Untagged";
 		public Transform transform;
-		public readonly List<Component> components = new List<Component>();
+		public readonly List<Component> components = new();
 
 		public bool activeSelf { get; internal set; } = true;
 
@@ -133,15 +119,9 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>()
-		{
-			return components.OfType<T>().FirstOrDefault();
-		}
+		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-		public bool CompareTag(string t)
-		{
-			return tag == t;
-		}
+		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -177,21 +157,15 @@ namespace UnityEngine
 
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 
-		public T GetComponent<T>()
-		{
-			return gameObject.GetComponent<T>();
-		}
+		public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-		public bool CompareTag(string t)
-		{
-			return gameObject.CompareTag(t);
-		}
+		public bool CompareTag(string t) => gameObject.CompareTag(t);
 	}
 
 	public class Transform : Component, IEnumerable
 	{
 		Transform parentTransform;
-		internal readonly List<Transform> children = new List<Transform>();
+		internal readonly List<Transform> children = new();
 		Vector3 angles;
 
 		public Vector3 localPosition;
@@ -245,15 +219,9 @@ namespace UnityEngine
 
 		public int childCount => children.Count;
 
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
+		public Transform GetChild(int index) => children[index];
 
-		public IEnumerator GetEnumerator()
-		{
-			return children.GetEnumerator();
-		}
+		public IEnumerator GetEnumerator() => children.GetEnumerator();
 	}
 
 	public class Behaviour : Component
@@ -286,15 +254,9 @@ namespace UnityEngine
 			m?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
 		}
 
-		public void StartCoroutine(IEnumerator routine)
-		{
-			Engine.Run(new Engine.Routine { owner = this, steps = routine });
-		}
+		public void StartCoroutine(IEnumerator routine) => Engine.Run(new Engine.Routine { owner = this, steps = routine });
 
-		public void Invoke(string method, float time)
-		{
-			Engine.invokes.Add((this, method, Time.time + time));
-		}
+		public void Invoke(string method, float time) => Engine.invokes.Add((this, method, Time.time + time));
 	}
 
 	/// <summary>
@@ -303,9 +265,9 @@ namespace UnityEngine
 	/// </summary>
 	public static class Engine
 	{
-		public static readonly List<GameObject> roots = new List<GameObject>();
+		public static readonly List<GameObject> roots = new();
 		internal static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
-		static readonly List<Routine> routines = new List<Routine>();
+		static readonly List<Routine> routines = new();
 		static int frame;
 
 		internal class Routine
@@ -316,25 +278,15 @@ namespace UnityEngine
 			public int frame;
 		}
 
-		/// <summary>
-		/// The object and its children that are active themselves, all of them when activeOnly is false.
-		/// </summary>
-		public static IEnumerable<GameObject> Tree(GameObject go, bool activeOnly)
-		{
-			return new[] { go }.Concat(go.transform.children.Where(c => !activeOnly || c.gameObject.activeSelf).SelectMany(c => Tree(c.gameObject, activeOnly)));
-		}
+		static IEnumerable<GameObject> Tree(GameObject go) => new[] { go }.Concat(go.transform.children.Where(c => c.gameObject.activeSelf).SelectMany(c => Tree(c.gameObject)));
 
-		public static IEnumerable<T> Components<T>()
-		{
-			return roots.Where(g => g.activeSelf).ToList().SelectMany(g => Tree(g, true)).SelectMany(g => g.components.OfType<T>());
-		}
+		static List<MonoBehaviour> Scripts(GameObject go) => Tree(go).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
-		/// <summary>
-		/// Sends Awake, then OnEnable, to the scripts that have just become active.
-		/// </summary>
+		public static IEnumerable<T> Components<T>() => roots.Where(g => g.activeSelf).ToList().SelectMany(g => Tree(g)).SelectMany(g => g.components.OfType<T>());
+
 		internal static void Wake(GameObject go)
 		{
-			foreach (MonoBehaviour b in Tree(go, true).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+			foreach (MonoBehaviour b in Scripts(go))
 			{
 				if (b.gameObject.activeInHierarchy)
 				{
@@ -351,12 +303,9 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>
-		/// Sends OnDisable and stops the coroutines of the scripts that are no longer active.
-		/// </summary>
 		internal static void Disable(GameObject go)
 		{
-			foreach (MonoBehaviour b in Tree(go, true).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.awoken && b.enabled).ToList())
+			foreach (MonoBehaviour b in Scripts(go).Where(b => b.awoken && b.enabled))
 			{
 				b.Call("OnDisable");
 			}
@@ -425,19 +374,8 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Vector3
+	public record struct Vector3(float x, float y, float z)
 	{
-		public float x;
-		public float y;
-		public float z;
-
-		public Vector3(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
-
 		public float this[int i] => i == 0 ? x : i == 1 ? y : z;
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -463,21 +401,8 @@ namespace UnityEngine
 		public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
 	}
 
-	public struct Color
+	public record struct Color(float r, float g, float b)
 	{
-		public float r;
-		public float g;
-		public float b;
-		public float a;
-
-		public Color(float r, float g, float b)
-		{
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			a = 1;
-		}
-
 		public static Color green => new Color(0, 1, 0);
 		public static Color red => new Color(1, 0, 0);
 		public static Color yellow => new Color(1, 0.92f, 0.016f);
@@ -488,10 +413,7 @@ namespace UnityEngine
 	{
 		public Color color;
 
-		public void SetColor(string property, Color value)
-		{
-			color = value;
-		}
+		public void SetColor(string property, Color value) => color = value;
 	}
 
 	public class Sprite : Object { }
@@ -518,10 +440,7 @@ namespace UnityEngine
 	{
 		public bool isPlaying;
 
-		public void Play()
-		{
-			isPlaying = true;
-		}
+		public void Play() => isPlaying = true;
 	}
 
 	/// <summary>
@@ -532,10 +451,7 @@ namespace UnityEngine
 		public float volume = 1;
 		public AudioClip lastOneShot;
 
-		public void PlayOneShot(AudioClip clip)
-		{
-			lastOneShot = clip;
-		}
+		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
 	}
 
 	public static class AudioListener
@@ -549,10 +465,7 @@ namespace UnityEngine
 	{
 		public readonly float seconds;
 
-		public WaitForSeconds(float seconds)
-		{
-			this.seconds = seconds;
-		}
+		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 
 	public struct ContactPoint
@@ -615,28 +528,24 @@ namespace UnityEngine
 	/// </summary>
 	public static class Input
 	{
-		static HashSet<KeyCode> held = new HashSet<KeyCode>();
-		static HashSet<KeyCode> down = new HashSet<KeyCode>();
-		static HashSet<KeyCode> up = new HashSet<KeyCode>();
-		static HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-		static HashSet<KeyCode> released = new HashSet<KeyCode>();
+		static HashSet<KeyCode> held = new();
+		static HashSet<KeyCode> before = new();
+		static readonly HashSet<KeyCode> next = new();
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 
-		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
 
-		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
 
-		public static void Press(KeyCode key) => pressed.Add(key);
+		public static void Press(KeyCode key) => next.Add(key);
 
-		public static void Release(KeyCode key) => released.Add(key);
+		public static void Release(KeyCode key) => next.Remove(key);
 
 		internal static void NextFrame()
 		{
-			(down, pressed) = (pressed, new HashSet<KeyCode>());
-			(up, released) = (released, new HashSet<KeyCode>());
-			held.UnionWith(down);
-			held.ExceptWith(up);
+			before = held;
+			held = new HashSet<KeyCode>(next);
 		}
 	}
 
@@ -662,10 +571,7 @@ namespace UnityEngine
 	/// </summary>
 	public static class ScreenCapture
 	{
-		public static void CaptureScreenshot(string filename)
-		{
-			File.WriteAllBytes(filename, new byte[0]);
-		}
+		public static void CaptureScreenshot(string filename) => File.WriteAllBytes(filename, new byte[0]);
 	}
 
 	/// <summary>
@@ -677,12 +583,9 @@ namespace UnityEngine
 		const string path = "PlayerPrefs.txt";
 		static Dictionary<string, int> values;
 
-		public static Dictionary<string, int> All => values ??= File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
+		public static Dictionary<string, int> All => values ??= File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new();
 
-		public static int GetInt(string key)
-		{
-			return All.GetValueOrDefault(key);
-		}
+		public static int GetInt(string key) => All.GetValueOrDefault(key);
 
 		public static void SetInt(string key, int value)
 		{
@@ -692,7 +595,7 @@ namespace UnityEngine
 
 		public static void DeleteAll()
 		{
-			values = new Dictionary<string, int>();
+			values = new();
 			File.Delete(path);
 		}
 	}
@@ -715,23 +618,25 @@ namespace UnityEngine.SceneManagement
 	}
 
 	/// <summary>
-	/// Loads a scene registered by name at the start of the next frame; the old scene's objects go.
+	/// Loads a scene registered by name at the start of the next frame, or of the one after for an
+	/// asynchronous load; the old scene's objects go.
 	/// </summary>
 	public static class SceneManager
 	{
-		public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		public static readonly Dictionary<string, Action> scenes = new();
 		static string active;
 		static string pending;
+		static int frames;
 
 		public static Scene GetActiveScene() => new Scene { name = active };
 
-		public static void LoadScene(string sceneName) => pending = sceneName;
+		public static void LoadScene(string sceneName) => (pending, frames) = (sceneName, 0);
 
-		public static void LoadSceneAsync(string sceneName) => pending = sceneName;
+		public static void LoadSceneAsync(string sceneName) => (pending, frames) = (sceneName, 1);
 
 		internal static void LoadPending()
 		{
-			if (pending != null)
+			if (pending != null && frames-- == 0)
 			{
 				active = pending;
 				pending = null;
