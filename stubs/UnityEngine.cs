@@ -254,7 +254,7 @@ namespace UnityEngine
 			m?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
 		}
 
-		public void StartCoroutine(IEnumerator routine) => Engine.Run(new Engine.Routine { owner = this, steps = routine });
+		public void StartCoroutine(IEnumerator routine) => Engine.Run(this, routine);
 
 		public void Invoke(string method, float time) => Engine.invokes.Add((this, method, Time.time + time));
 	}
@@ -270,7 +270,7 @@ namespace UnityEngine
 		static readonly List<Routine> routines = new();
 		static int frame;
 
-		internal class Routine
+		class Routine
 		{
 			public MonoBehaviour owner;
 			public IEnumerator steps;
@@ -324,16 +324,19 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Run(Routine r)
+		internal static void Run(MonoBehaviour owner, IEnumerator steps)
+		{
+			Routine r = new Routine { owner = owner, steps = steps };
+			routines.Add(r);
+			Step(r);
+		}
+
+		static void Step(Routine r)
 		{
 			if (r.steps.MoveNext())
 			{
 				r.until = Time.time + (r.steps.Current is WaitForSeconds w ? w.seconds : 0);
 				r.frame = frame;
-				if (!routines.Contains(r))
-				{
-					routines.Add(r);
-				}
 			}
 			else
 			{
@@ -367,9 +370,10 @@ namespace UnityEngine
 				invokes.Remove(i);
 				i.owner.Call(i.method);
 			}
-			foreach (Routine r in routines.Where(r => r.frame < frame && r.until <= Time.time).ToList())
+			// A coroutine stopped by an earlier one in this frame does not go on.
+			foreach (Routine r in routines.Where(r => r.frame < frame && r.until <= Time.time).ToList().Where(routines.Contains))
 			{
-				Run(r);
+				Step(r);
 			}
 		}
 	}
