@@ -558,9 +558,8 @@ public class M_VehicleController : MonoBehaviour
 		hitMovePos.parent = m_Transform;
 		vehicleControl.myRigidbody.isKinematic = false;
 		isInCollisionState = false;
-		// Restores the turn flag as it was before the spin, in case triggers fired while the car
-		// was kinematic.
-		isInTrigger = temp;
+		// Keeps the turn flag as it was before the spin, unless the car left a trigger during it.
+		isInTrigger = temp && isInTrigger;
 	}
 
 

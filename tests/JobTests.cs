@@ -197,8 +197,10 @@ public class JobTests
 		Assert.Equal(90, Player.transform.eulerAngles.y);
 		Run("stay player grassLower; stay player grassLower");
 		Assert.Equal(0, Control.steer);
-		Run("leave player Turn");
+		Run("hit player LeftHurdle; leave player Turn");
 		Assert.Equal(0.5f, controller.currentSteerInputUser);
+		Run("wait 1; press D; wait 1");
+		Assert.InRange(Player.transform.eulerAngles.y, 100, 180);
 	}
 
 	[Fact]
