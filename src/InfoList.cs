@@ -50,7 +50,7 @@ public class InfoList : MonoBehaviour
 
 	void OnTriggerEnter(Collider col)
 	{
-		if (col.CompareTag(LapCheckPoint) && nextLapTrigger != null)
+		if (col.CompareTag(LapCheckPoint))
 		{
 			if (nextLapTrigger == col.transform)
 			{
@@ -71,7 +71,7 @@ public class InfoList : MonoBehaviour
 					}
 				}
 			}
-			else
+			else if (nextLapTrigger == null)
 			{
 				triggerCount++;
 				nextLapTrigger = col.GetComponent<LapTriggerScript>().nextTrigger.transform;

@@ -261,7 +261,7 @@ public class JobTests
 		Assert.False(ai.textMesh.gameObject.activeSelf);
 		Run("wait 0.5");
 		Assert.True(ai.textMesh.gameObject.activeSelf);
-		Run("enter AI2 CheckPoint0; enter AI2 CheckPoint1");
+		Run("enter AI2 CheckPoint0; enter AI2 CheckPoint1; enter AI2 CheckPoint0");
 		Assert.Equal(1, ai.rank);
 		Assert.Equal("AI 2", Shown("Rank1"));
 		Run("enter player CheckPoint0; enter player CheckPoint1; enter player CheckPoint2");
