@@ -14,7 +14,7 @@ public class InfoList : MonoBehaviour
 
 	public Transform nextLapTrigger;
 
-	Transform m_Trnasform;
+	Transform m_Transform;
 
 	public string p_name;
 	public int rank;
@@ -28,7 +28,7 @@ public class InfoList : MonoBehaviour
 	{
 		nextLapTrigger = GameManager.instance.trackInfo.checkPoints.GetChild(0).transform;
 		totalCheckPoints = GameManager.instance.trackInfo.checkPoints.childCount;
-		m_Trnasform = GetComponent<Transform>();
+		m_Transform = GetComponent<Transform>();
 		textMesh.gameObject.SetActive(false);
 		// The name label is hidden for the first 5 scaled seconds, roughly the length of the
 		// countdown.
@@ -43,7 +43,7 @@ public class InfoList : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Trnasform.position);
+		distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Transform.position);
 	}
 
 

@@ -340,7 +340,7 @@ public class M_VehicleController : MonoBehaviour
 	}
 
 
-	//Event Handeling
+	//Event Handling
 	void OnTriggerEnter(Collider col)
 	{
 		if (col.CompareTag(Coin))
@@ -372,7 +372,7 @@ public class M_VehicleController : MonoBehaviour
 						GameManager.instance.lapText.text = "Lap " + (currentLap + 1);
 						GameManager.instance.lapTextAnim.text = "Lap " + (currentLap + 1);
 						GameManager.instance.lapTextAnim.gameObject.SetActive(true);
-						Invoke("DisbaleLapTextAnim", 2);
+						Invoke("DisableLapTextAnim", 2);
 						checkPointCounter = 0;
 
 						if (currentLap >= GameManager.instance.totalLaps)
@@ -383,7 +383,7 @@ public class M_VehicleController : MonoBehaviour
 
 							if (vehicleControl.shift == true)
 							{
-								GameManager.instance.vehicleCamera.DeactiveNitro();
+								GameManager.instance.vehicleCamera.DeactivateNitro();
 							}
 
 							GameManager.instance.MissionComplete();
@@ -414,7 +414,7 @@ public class M_VehicleController : MonoBehaviour
 	}
 
 
-	void DisbaleLapTextAnim()
+	void DisableLapTextAnim()
 	{
 		GameManager.instance.lapTextAnim.gameObject.SetActive(false);
 	}
@@ -488,7 +488,7 @@ public class M_VehicleController : MonoBehaviour
 
 			if (vehicleControl.shift == true)
 			{
-				GameManager.instance.vehicleCamera.DeactiveNitro();
+				GameManager.instance.vehicleCamera.DeactivateNitro();
 			}
 		}
 

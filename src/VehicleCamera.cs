@@ -14,7 +14,7 @@ public class VehicleCamera : MonoBehaviour
 		transform.eulerAngles = target.eulerAngles;
 	}
 
-	public void DeactiveNitro()
+	public void DeactivateNitro()
 	{
 		target.GetComponent<VehicleControl>().shift = false;
 	}
