@@ -170,7 +170,7 @@ public class GameManager : MonoBehaviour
 		SoundManager.instance.PlayOneShotClip(SoundManager.instance.beepClip);
 
 
-		yield return new WaitForSeconds(0.5f);
+		yield return waitHalfSec;
 
 
 		countText.text = "Go";

@@ -26,7 +26,7 @@ public class InfoList : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		nextLapTrigger = GameManager.instance.trackInfo.checkPoints.GetChild(0).transform;
+		nextLapTrigger = GameManager.instance.trackInfo.checkPoints.GetChild(0);
 		totalCheckPoints = GameManager.instance.trackInfo.checkPoints.childCount;
 		m_Transform = GetComponent<Transform>();
 		textMesh.gameObject.SetActive(false);
