@@ -85,12 +85,12 @@ public class GameManager : MonoBehaviour
 		Time.timeScale = 1.5f;
 
 		currentVehicle = PlayerPrefs.GetInt("CurrentVehicle");
-		int temp = PlayerPrefs.GetInt("CurrentLevel");
+		int levelInMode = PlayerPrefs.GetInt("CurrentLevel");
 
 		currentMode = PlayerPrefs.GetInt("Mode");
 		// Levels are stored flat, ten per mode: mode 2, level 3 gives index 23, which selects
 		// levels[23] and AI path child 23.
-		currentLevel = (currentMode * 10) + temp;
+		currentLevel = (currentMode * 10) + levelInMode;
 
 		vehicleObj = Instantiate(vehicles[currentVehicle]);
 		levelObj = Instantiate(levels[currentLevel]);
@@ -130,9 +130,9 @@ public class GameManager : MonoBehaviour
 		}
 
 		// The player is added after the AI cars, so it is always the last entry.
-		CarPos car5 = new CarPos();
-		car5.infoList = vehicleObj.GetComponent<InfoList>();
-		positionManager.listOfCars.Add(car5);
+		CarPos playerCar = new CarPos();
+		playerCar.infoList = vehicleObj.GetComponent<InfoList>();
+		positionManager.listOfCars.Add(playerCar);
 
 		StartCoroutine(LightsAnim());
 	}
@@ -244,11 +244,11 @@ public class GameManager : MonoBehaviour
 
 		// Unlocks the next level only when the level just won is the highest unlocked one. The
 		// stored count stays at most 9, the last of the ten levels in a mode.
-		int temp = PlayerPrefs.GetInt("Mode" + currentMode + "LevelsUnlocked");
-		if (currentLevel - currentMode * 10 >= temp && temp < 9)
+		int levelsUnlocked = PlayerPrefs.GetInt("Mode" + currentMode + "LevelsUnlocked");
+		if (currentLevel - currentMode * 10 >= levelsUnlocked && levelsUnlocked < 9)
 		{
-			temp++;
-			PlayerPrefs.SetInt("Mode" + currentMode + "LevelsUnlocked", temp);
+			levelsUnlocked++;
+			PlayerPrefs.SetInt("Mode" + currentMode + "LevelsUnlocked", levelsUnlocked);
 		}
 
 		// Rank values outside 1-4 leave positionText unchanged.

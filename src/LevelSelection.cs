@@ -26,9 +26,9 @@ public class LevelSelection : MonoBehaviour
 	void OnEnable()
 	{
 		int mode = PlayerPrefs.GetInt("Mode");
-		// ll is the highest unlocked level index in this mode, so buttons 0 to ll are playable;
+		// The highest unlocked level index in this mode: buttons 0 to levelsUnlocked are playable;
 		// with no saved value that is 0, leaving only the first level open.
-		int ll = PlayerPrefs.GetInt("Mode" + mode + "LevelsUnlocked");
+		int levelsUnlocked = PlayerPrefs.GetInt("Mode" + mode + "LevelsUnlocked");
 
 		barImg.sprite = barSprites[mode];
 		sideImg.sprite = sideImgSprites[mode];
@@ -36,7 +36,7 @@ public class LevelSelection : MonoBehaviour
 
 		for (int i = 0; i < levelButtons.Length; i++)
 		{
-			if (i <= ll)
+			if (i <= levelsUnlocked)
 			{
 				levelButtons[i].interactable = true;
 				levelButtons[i].transform.GetChild(0).gameObject.SetActive(true);

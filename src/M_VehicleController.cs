@@ -519,7 +519,7 @@ public class M_VehicleController : MonoBehaviour
 		isInCollisionState = true;
 		vehicleControl.myRigidbody.isKinematic = true;
 
-		bool temp = isInTrigger;
+		bool wasInTrigger = isInTrigger;
 
 		Vector3 eulerAngles = m_Transform.GetChild(0).eulerAngles;
 
@@ -559,7 +559,7 @@ public class M_VehicleController : MonoBehaviour
 		vehicleControl.myRigidbody.isKinematic = false;
 		isInCollisionState = false;
 		// Keeps the turn flag as it was before the spin, unless the car left a trigger during it.
-		isInTrigger = temp && isInTrigger;
+		isInTrigger = wasInTrigger && isInTrigger;
 	}
 
 
